@@ -1,0 +1,21 @@
+using Intel.UPNP;
+using Intel.UPNP.Services;
+using System.Windows.Forms;
+
+namespace Intel.UPNP.RUI
+{
+	public partial class RemoteUIService : IUPnPService
+	{
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_CompatibleUIs;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_DisplayMessageType;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_OperationType;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_CurrentConnections;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_InputDataType;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_CurrentConnectionsEvent;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_Int;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_DeviceProfile;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_URI;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_CompatibleUIsUpdateIDEvent;
+		public event OnStateVariableModifiedHandler OnStateVariableModified_A_ARG_TYPE_String;
+	}
+}

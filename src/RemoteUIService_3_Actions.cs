@@ -1,0 +1,455 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using Intel.UPNP;
+using Intel.UPNP.Services;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Text;
+using System.Xml;
+
+namespace Intel.UPNP.RUI
+{
+	public partial class RemoteUIService : IUPnPService
+	{
+		public delegate void Delegate_AddUIListing(String InputUIList, out int TimeToLive);
+		public delegate void Delegate_Connect(String RequestedConnections, out String CurrentConnectionsList);
+		public delegate void Delegate_Disconnect(String RequestedDisconnects, out String CurrentConnectionsList);
+		public delegate void Delegate_DisplayMessage(Enum_A_ARG_TYPE_DisplayMessageType MessageType, String Message);
+		public delegate void Delegate_GetCurrentConnections(out String CurrentConnectionList);
+		public delegate void Delegate_GetDeviceProfile(out String StaticDeviceInfo);
+		public delegate void Delegate_GetUIListing(out String CompatibleUIList);
+		public delegate void Delegate_ProcessInput(Enum_A_ARG_TYPE_InputDataType InputDataType, String InputDate);
+		public delegate void Delegate_RemoveUIListing(String RemoveUIList);
+		public Delegate_AddUIListing External_AddUIListing = null;
+		public Delegate_Connect External_Connect = null;
+		public Delegate_Disconnect External_Disconnect = null;
+		public Delegate_DisplayMessage External_DisplayMessage = null;
+		public Delegate_GetCurrentConnections External_GetCurrentConnections = null;
+		public Delegate_GetDeviceProfile External_GetDeviceProfile = null;
+		public Delegate_GetUIListing External_GetUIListing = null;
+		public Delegate_ProcessInput External_ProcessInput = null;
+		public Delegate_RemoveUIListing External_RemoveUIListing = null;
+		public void AddUIListing(String InputUIList, out int TimeToLive)
+		{
+			TimeToLive = 1600;
+			XmlTextReader r = new XmlTextReader(new StringReader(InputUIList));
+			r.XmlResolver = null;
+			bool UIAdded = false;
+			r.Read();
+			r.MoveToContent();
+			while(r.LocalName != "uilist" && !r.EOF) {r.Read(); r.MoveToContent();}
+			if(r.LocalName == "uilist")
+			{
+				r.Read();
+				r.MoveToContent();
+				while(r.LocalName != "uilist" && !r.EOF)
+				{
+					if(r.LocalName=="ui")
+					{
+						RemoteChannelInfo InfoObject = new RemoteChannelInfo();
+						InfoObject.Expiration = DateTime.Now.AddSeconds(TimeToLive);
+						r.Read();
+						r.MoveToContent();
+						while(r.LocalName != "ui" && !r.EOF)
+						{
+							switch(r.LocalName)
+							{
+								case "name":
+									InfoObject.Name = r.ReadString();
+									break;
+								case "uiID":
+									InfoObject.Identifier = r.ReadString();
+									break;
+								case "description":
+									InfoObject.Description = r.ReadString();
+									break;
+								case "protocol":
+									if(r.AttributeCount > 0)
+									{
+										r.MoveToAttribute("shortName");
+										if(r.LocalName == "shortName") InfoObject.Protocol = r.GetAttribute("shortName");
+										r.Read();
+										r.MoveToContent();
+										while(r.LocalName != "protocol" && !r.EOF)
+										{
+											switch(r.LocalName)
+											{
+												case "uri":
+													InfoObject.URI = r.ReadString().Trim();
+													break;
+												case "protocolInfo":
+													InfoObject.ProtocolInfo = r.ReadString().Trim();
+													break;
+											}
+											r.Read();
+											r.MoveToContent();
+										}
+									}
+									break;
+							}
+							r.Read();
+							r.MoveToContent();
+						}
+
+						if(InfoObject.Name == null || InfoObject.Identifier == null || InfoObject.URI == null || InfoObject.Protocol == null)
+							throw(new UPnPCustomException(900, "Incomplete or invalid UI description"));
+
+						ArrayList removeCollection = new ArrayList();
+						foreach(RemoteChannelInfo infoObject in ChannelList)
+						{
+							if(infoObject.URI == InfoObject.URI)
+							{
+								removeCollection.Add(infoObject);
+							}
+						}
+						foreach(RemoteChannelInfo infoObject in removeCollection)
+							ChannelList.Remove(infoObject);
+
+						ChannelList.Add(InfoObject);
+						UIAdded = true;
+					}
+				r.Read();
+				r.MoveToContent();
+				}
+			}
+			if(UIAdded)
+			{
+				Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId++;
+				if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+				if(OnChannelsChanged != null) OnChannelsChanged(this, null);
+			}
+		}
+
+		public ArrayList GetConnectionsList()
+		{
+			lock(lockObject)
+			{
+				return (ArrayList)CurrentConnectionsArrayList.Clone();
+			}
+		}
+
+		public ArrayList GetChannelList()
+		{
+			lock(lockObject)
+			{
+				return (ArrayList)ChannelList.Clone();
+			}
+		}
+
+		public int GetConnectionUpdateId()
+		{
+			lock(lockObject)
+			{
+				return CurrentConnectionsUpdateId;
+			}
+		}
+
+		public int GetChannelUpdateId()
+		{
+			lock(lockObject)
+			{
+				return ChannelListUpdateId;
+			}
+		}
+
+		public void Connect(string RequestedConnections, out string CurrentConnectionsList)
+		{
+			bool Changed = false;
+			string[] A = RequestedConnections.Split(',');
+			for(int i=0;i<A.Length;A[i]=A[i++].Trim()){}
+			
+			lock(lockObject)
+			{
+				// Check Connection ID
+				int ID;
+				try {ID = int.Parse(A[0]);}
+				catch {ID=-1;}
+				if(ID != 0 && ID != CurrentConnectionsUpdateId) {throw(new UPnPCustomException(900, "CurrentConnectionsUpdateId does not match"));}
+				Changed = true;
+				// At most one URI can be a URI to connect to
+				RemoteConnectionInfo T; 
+				T.URI = null;
+				T.protocol = null;
+				ArrayList L = new ArrayList();
+				for(int i=1;i< A.Length;++i)
+				{
+					bool found = false;
+					foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+					{
+						if(URL.URI == A[i])
+						{
+							L.Add(URL);
+							found=true;
+						}
+					}
+					if(!found)
+					{
+						if(T.URI == null)
+						{
+							T.URI = A[i];
+							L.Add(T);
+						}
+						else
+						{
+							throw(new UPnPCustomException(900, "More than one new URI to connect"));
+						}
+					}
+				}
+
+				foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+				{
+					bool found = false;
+					foreach(RemoteConnectionInfo iURL in L)
+					{
+						if(iURL.URI == URL.URI)
+						{
+							found = true;
+							break;
+						}
+					}
+					if(!found) L.Add(URL);
+				}
+				
+				// We should try to connect to T.URI
+
+				if(T.URI != null)
+				{
+					// Setup
+					Uri c = new Uri(T.URI);
+					IPEndPoint e = new IPEndPoint(IPAddress.Parse(c.Host), c.Port);
+					T.protocol = new RemoteUIClientProtocol(new IPEndPoint(IPAddress.Any, 0), XRT_MAX_COMMAND_SIZE);
+					T.protocol.ConnectionURI = c;
+					// Event Subscriptions
+					T.protocol.OnFailedConnection += new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
+					T.protocol.OnConnected += new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
+					T.protocol.OnDisconnected += new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
+					T.protocol.OnSendReady += new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
+					T.protocol.OnRepaint += new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
+					T.protocol.OnExit += new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
+					T.protocol.OnDrawFillBox += new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
+					T.protocol.OnDrawImage += new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
+					T.protocol.OnMoveImage += new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
+					T.protocol.OnAllocateSurface += new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
+					T.protocol.OnCustomCommand += new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
+					T.protocol.OnMediaPlay += new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
+					T.protocol.OnMediaPlayRate += new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
+					T.protocol.OnMediaVolume += new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
+					T.protocol.OnMediaSeek += new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
+					T.protocol.OnMediaPosition += new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
+					T.protocol.OnMediaAddToQueue += new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
+					// Connect
+					T.protocol.Connect(e);
+
+					// Update entry in connections array for T.URI, replacing T 
+					for(int i=0; i<L.Count;++i)
+					{
+						if(((RemoteConnectionInfo)L[i]).URI == T.URI)
+						{
+							L[i] = T;
+							break;
+						}
+					}
+				}
+
+				if(activeConnection != ((RemoteConnectionInfo)L[0]).protocol)
+				{
+					if(activeConnection != null)
+						activeConnection.SendHold();
+					activeConnection = ((RemoteConnectionInfo)L[0]).protocol;
+					activeConnection.SendRepaint();
+				}
+				CurrentConnectionsArrayList = L;
+				CurrentConnectionsUpdateId++;
+				if(CurrentConnectionsUpdateId < 0) CurrentConnectionsUpdateId = 1;
+				StringBuilder sb = new StringBuilder();
+				sb.Append(CurrentConnectionsUpdateId);
+				foreach(RemoteConnectionInfo I in CurrentConnectionsArrayList)
+				{
+					sb.AppendFormat(",\r\n{0}",I.URI);
+				}
+				CurrentConnectionsList = sb.ToString();
+				Evented_CurrentConnectionsEvent = sb.ToString();
+			}
+
+			if(Changed)
+			{
+				if(OnStateChanged != null) OnStateChanged(this, null);
+			}
+		}
+
+		public void Disconnect(string RequestedDisconnects, out string CurrentConnectionsList)
+		{
+			bool Changed = false;
+			string[] A = RequestedDisconnects.Split(',');
+			for(int i=0;i<A.Length;A[i]=A[i++].Trim()){}
+			
+			lock(lockObject)
+			{
+				if(CurrentConnectionsArrayList.Count > 0)
+				{
+					// Check Connection ID
+					int ID;
+					try {ID = int.Parse(A[0]);}
+					catch {ID=-1;}
+					if(ID != 0 && ID != CurrentConnectionsUpdateId) {throw(new UPnPCustomException(900, "CurrentConnectionsUpdateId does not match"));}
+					ArrayList Delete = new ArrayList();
+					ArrayList Keep = new ArrayList();
+					foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+					{
+						bool found = false;
+						for(int i=1; i<A.Length ; ++i) if(URL.URI == A[i]) found=true;
+						if(!found)
+							Keep.Add(URL);
+						else
+							Delete.Add(URL);
+					}
+
+					if(Delete.Count == 0) {throw(new UPnPCustomException(900, "No connections to disconnect"));}
+					else Changed = true;
+					if(Keep.Count > 0)
+					{
+						if(activeConnection != ((RemoteConnectionInfo)Keep[0]).protocol)
+						{
+							activeConnection.SendHold();
+							activeConnection = ((RemoteConnectionInfo)Keep[0]).protocol;
+							activeConnection.SendRepaint();
+						}
+					}
+					else
+					{
+						activeConnection = null;
+						Graphics g = surface.CreateGraphics();
+						g.Clear(Color.Black);
+						Graphics g2 = Graphics.FromImage(framebuffer);
+						g2.Clear(Color.Black);
+					}
+
+					foreach(RemoteConnectionInfo URL in Delete)
+					{
+						if(URL.protocol != null)
+						{
+							lock(URL.protocol)
+							{
+								URL.protocol.OnFailedConnection -= new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
+								URL.protocol.OnConnected -= new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
+								URL.protocol.OnDisconnected -= new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
+								URL.protocol.OnSendReady -= new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
+								URL.protocol.OnRepaint -= new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
+								URL.protocol.OnExit -= new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
+								URL.protocol.OnDrawFillBox -= new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
+								URL.protocol.OnDrawImage -= new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
+								URL.protocol.OnMoveImage -= new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
+								URL.protocol.OnAllocateSurface -= new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
+								URL.protocol.OnCustomCommand -= new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
+								URL.protocol.OnMediaPlay -= new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
+								URL.protocol.OnMediaPlayRate -= new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
+								URL.protocol.OnMediaVolume -= new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
+								URL.protocol.OnMediaSeek -= new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
+								URL.protocol.OnMediaPosition -= new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
+								URL.protocol.OnMediaAddToQueue -= new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
+
+								URL.protocol.Disconnect();
+								URL.protocol.Dispose();
+							}
+						}
+					}
+					CurrentConnectionsArrayList.Clear();
+					CurrentConnectionsArrayList = Keep;
+					CurrentConnectionsUpdateId++;
+					if(CurrentConnectionsUpdateId < 0) CurrentConnectionsUpdateId = 1;
+				}
+				StringBuilder sb2 = new StringBuilder();
+				sb2.Append(CurrentConnectionsUpdateId);
+				foreach(RemoteConnectionInfo I in CurrentConnectionsArrayList)
+				{
+					sb2.AppendFormat(",\r\n{0}",I.URI);
+				}
+				CurrentConnectionsList = sb2.ToString();
+				Evented_CurrentConnectionsEvent = sb2.ToString();
+			}
+			
+			if(Changed)
+			{
+				if(OnStateChanged != null) OnStateChanged(this, null);
+			}
+		}
+
+		public void DisplayMessage(Enum_A_ARG_TYPE_DisplayMessageType MessageType, string Message)
+		{
+			throw(new UPnPCustomException(800, "This method has not been completely implemented..."));
+		}
+
+		public void GetCurrentConnections(out string CurrentConnectionsList)
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.AppendFormat("{0}", CurrentConnectionsUpdateId);
+			foreach(RemoteConnectionInfo I in CurrentConnectionsArrayList)
+			{
+				sb.AppendFormat(",\r\n{0}",I.URI);
+			}
+			CurrentConnectionsList = sb.ToString();
+		}
+
+		public void GetDeviceProfile(out string StaticDeviceInfo)
+		{
+			StaticDeviceInfo =
+				"<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
+				"<deviceprofile xmlns=\"urn:schemas-upnp-org:remoteui:devprofile-1-0\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:schemas-upnp-org:remoteui:devprofile-1-0 DeviceProfile.xsd\">" +
+				"<maxHoldUI>10</maxHoldUI>" +
+				"<protocol shortName=\"XRT2\">" +
+				"<protocolInfo>version=2.1,displayWidth=" + DisplayWidth + ",displayHeight=" + DisplayHeight + ",imageEncoding=JPEG+PNG,maxCommandSize=" + XRT_MAX_COMMAND_SIZE +"</protocolInfo>" +
+				"</protocol>" +
+				"</deviceprofile>";
+		}
+
+		public void GetUIListing(out string CompatibleUIList)
+		{
+			StringBuilder sb = new StringBuilder();
+
+			sb.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+			sb.Append("<uilist xmlns=\"urn:schemas-upnp-org:remoteui:uilist-1-0\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:schemas-upnp-org:remoteui:uilist-1-0 A_ARG_TYPE_CompatibleUIs.xsd\">");
+			foreach(RemoteChannelInfo I in ChannelList)
+			{
+				sb.AppendFormat("<ui><uiID>{0}</uiID><name>{1}</name>", I.Identifier, I.Name);
+				if(I.Description != null) sb.AppendFormat("<description>{0}</description>",I.Description);
+				sb.AppendFormat("<res ShortName=\"{0}\"><uri>{1}</uri>", I.Protocol, I.URI);
+				if(I.ProtocolInfo != null) sb.AppendFormat("<protocolInfo>{0}</protocolInfo>", I.ProtocolInfo);
+				sb.Append("</res></ui>");
+			}
+			sb.Append("</uilist>");
+			CompatibleUIList = sb.ToString();
+		}
+
+		public void ProcessInput(Enum_A_ARG_TYPE_InputDataType InputDataType, string InputDate)
+		{
+			throw(new UPnPCustomException(800, "This method has not been completely implemented..."));
+		}
+
+		public void RemoveUIListing(string RemoveUIList)
+		{
+			string[] URINames = RemoveUIList.Split(',');
+			ArrayList toDelete = new ArrayList();
+			bool UIRemoved = false;
+			foreach(string URINameString in URINames)
+			{
+				foreach(RemoteChannelInfo URINameObj in ChannelList)
+					if(URINameObj.URI.Equals(URINameString))
+						toDelete.Add(URINameObj);
+
+				foreach(RemoteChannelInfo infoMatched in toDelete)
+				{
+					ChannelList.Remove(infoMatched);
+					UIRemoved = true;
+				}
+			}
+			if(UIRemoved)
+			{
+				Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId++;
+				if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+				if(OnChannelsChanged != null) OnChannelsChanged(this, null);
+			}
+		}
+	}
+}
