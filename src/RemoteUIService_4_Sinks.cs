@@ -21,7 +21,7 @@ namespace Intel.UPNP.RUI
 
 		private void ProtocolFailedConnectionSink(RemoteUIClientProtocol sender)
 		{
-			string arguments = "0," + sender.ConnectionURI.ToString();
+			string arguments = "0," + sender.ConnectionURI.OriginalString;
 			string currentconnections;
 			Disconnect(arguments, out currentconnections);
 		}
@@ -34,7 +34,7 @@ namespace Intel.UPNP.RUI
 
 		private void ProtocolDisconnectedSink(RemoteUIClientProtocol sender)
 		{
-			string arguments = "0," + sender.ConnectionURI.ToString();
+			string arguments = "0," + sender.ConnectionURI.OriginalString;
 			string currentconnections;
 			Disconnect(arguments, out currentconnections);
 		}
@@ -51,7 +51,7 @@ namespace Intel.UPNP.RUI
 
 		private void ProtocolExitSink(RemoteUIClientProtocol sender)
 		{
-			string arguments = "0," + sender.ConnectionURI.ToString();
+			string arguments = "0," + sender.ConnectionURI.OriginalString;
 			string currentconnections;
 			Disconnect(arguments, out currentconnections);
 		}
