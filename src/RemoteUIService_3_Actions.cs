@@ -378,7 +378,14 @@ namespace Intel.UPNP.RUI
 
 		public void DisplayMessage(Enum_A_ARG_TYPE_DisplayMessageType MessageType, string Message)
 		{
-			throw(new UPnPCustomException(800, "This method has not been completely implemented..."));
+			lock(framebuffer)
+			{
+				foreach(Graphics g in new Graphics[]{surface.CreateGraphics(), Graphics.FromImage(framebuffer)})
+				{
+					g.FillRectangle(Brushes.Black, 0, 0, DisplayWidth, 24);
+					g.DrawString(Message, new Font(FontFamily.GenericSansSerif, 12), Brushes.White, 4, 4);
+				}
+			}
 		}
 
 		public void GetCurrentConnections(out string CurrentConnectionsList)
@@ -424,7 +431,7 @@ namespace Intel.UPNP.RUI
 
 		public void ProcessInput(Enum_A_ARG_TYPE_InputDataType InputDataType, string InputDate)
 		{
-			throw(new UPnPCustomException(800, "This method has not been completely implemented..."));
+			foreach(char c in InputDate) SendKeyPress(c);
 		}
 
 		public void RemoveUIListing(string RemoveUIList)
