@@ -100,7 +100,7 @@ namespace RemoteUIClient.Tests
 		{
 			int port = Client.FreePort();
 			URI = "XRT2://127.0.0.1:" + port + "/ui";
-			process.StartInfo = new ProcessStartInfo("mono", "\"" + AppDomain.CurrentDomain.BaseDirectory + "RemoteUIServer.exe\" " + port);
+			process.StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemoteUIServer.exe") + "\" " + port);
 			process.StartInfo.UseShellExecute = false;
 			process.StartInfo.RedirectStandardInput = true;
 			process.StartInfo.RedirectStandardOutput = true;
@@ -120,15 +120,20 @@ namespace RemoteUIClient.Tests
 			process.StandardInput.WriteLine(line);
 		}
 
+		// Waits for the server to print that line, and takes it, so that a later wait needs it again
 		public bool WaitFor(string line)
 		{
-			return Until(delegate() {lock(lines) return lines.Contains(line);});
+			return Until(delegate() {lock(lines) {int i = lines.IndexOf(line); if(i >= 0) lines.RemoveAt(i); return i >= 0;}});
 		}
 
 		public static bool Until(Func<bool> condition)
 		{
-			for(int i=0;i<100 && !condition();++i) Thread.Sleep(100);
-			return condition();
+			for(int i=0;i<100;++i)
+			{
+				if(condition()) return true;
+				Thread.Sleep(100);
+			}
+			return false;
 		}
 
 		public void Dispose()
