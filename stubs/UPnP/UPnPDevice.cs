@@ -74,9 +74,9 @@ namespace Intel.UPNP
 			Listener = new HttpListener();
 			Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			Listener.Start();
-			Thread t = new Thread(new ThreadStart(Serve));
+			Thread t = new Thread(new ParameterizedThreadStart(Serve));
 			t.IsBackground = true;
-			t.Start();
+			t.Start(Listener);
 			Console.WriteLine("http://127.0.0.1:" + port + "/description.xml");
 		}
 
@@ -92,9 +92,9 @@ namespace Intel.UPNP
 			StopDevice();
 		}
 
-		private void Serve()
+		private void Serve(object state)
 		{
-			HttpListener listener = Listener;
+			HttpListener listener = (HttpListener)state;
 			while(listener.IsListening)
 			{
 				HttpListenerContext context;
@@ -122,8 +122,12 @@ namespace Intel.UPNP
 				context.Response.StatusCode = status;
 				context.Response.ContentType = "text/xml; charset=\"utf-8\"";
 				context.Response.ContentLength64 = data.Length;
-				context.Response.OutputStream.Write(data, 0, data.Length);
-				context.Response.Close();
+				try
+				{
+					context.Response.OutputStream.Write(data, 0, data.Length);
+					context.Response.Close();
+				}
+				catch(Exception) {} // the control point has gone
 			}
 		}
 
