@@ -11,7 +11,7 @@ namespace RemoteUIClient.Tests
 	{
 		private const int Background = unchecked((int)0xFF203060);
 
-		public static int Pixel(Client client, int X, int Y)
+		private static int Pixel(Client client, int X, int Y)
 		{
 			lock(client.Service.FrameBuffer) return client.Service.FrameBuffer.GetPixel(X, Y).ToArgb();
 		}
