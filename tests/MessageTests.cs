@@ -19,8 +19,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void ProcessInputTypesIntoTheActiveSession()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				Assert.Null(Client.Value(client.Call("ProcessInput", "InputDataType", "ASCII", "InputDate", "ab"), "errorCode"));
 				client.Connect(server);

@@ -37,8 +37,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void ConnectRequestsTheUIAndShowsTheServersScreen()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				string list = client.Connect(server);
 				Assert.Equal(client.Service.GetConnectionUpdateId() + ",\r\n" + server.URI, list);
@@ -50,8 +50,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void WindowInputReachesTheServer()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				client.Connect(server);
 				Assert.True(Shows(client, 300, 300, Background));
@@ -76,9 +76,9 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void SecondConnectMakesItActiveAndListsItFirst()
 		{
-			using(Client client = new Client())
 			using(Server first = new Server())
 			using(Server second = new Server())
+			using(Client client = new Client())
 			{
 				client.Connect(first);
 				int id = client.Service.GetConnectionUpdateId();
@@ -94,9 +94,9 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void DisconnectClosesTheSessionAndClearsTheWindowWhenNoneIsLeft()
 		{
-			using(Client client = new Client())
 			using(Server first = new Server())
 			using(Server second = new Server())
+			using(Client client = new Client())
 			{
 				client.Connect(first);
 				client.Connect(second);
@@ -114,8 +114,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void SessionIsRemovedWhenTheServerExitsClosesOrCannotBeReached()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				foreach(string command in new string[]{"exit", "close"})
 				{
@@ -133,8 +133,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void CommandsUpToTheMaximumSizeAreTakenLargerOnesEndTheSession()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				ArrayList lengths = new ArrayList();
 				client.Service.OnCustomCommand += new RemoteUIService.CustomCommandHandler(delegate(RemoteUIService sender, UInt16 command, byte[] data, int length) {lengths.Add(command + " " + length);});
@@ -151,8 +151,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void ServerDrawingChangesTheFrameBuffer()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				client.Connect(server);
 				Assert.True(Shows(client, 300, 300, Background));
@@ -171,8 +171,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void ServerMediaCustomSurfaceAndRepaintRaiseTheServiceEvents()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				ArrayList events = new ArrayList();
 				RemoteUIService s = client.Service;
@@ -196,8 +196,8 @@ namespace RemoteUIClient.Tests
 		[Fact]
 		public void ServiceSendsReachTheActiveServer()
 		{
-			using(Client client = new Client())
 			using(Server server = new Server())
+			using(Client client = new Client())
 			{
 				client.Connect(server);
 				client.Service.SendMediaPlay(1, 2, "http://media/a.mp4");
