@@ -160,7 +160,9 @@ namespace Intel.UPNP.RUI
 					if(OnDrawFillBox != null) OnDrawFillBox(this, GetInt(data, 0), GetInt(data, 4), GetInt(data, 8), GetInt(data, 12), Color.FromArgb(data[16], data[17], data[18], data[19]));
 					break;
 				case 12:
-					if(OnDrawImage != null) OnDrawImage(this, GetInt(data, 0), GetInt(data, 4), Image.FromStream(new MemoryStream(data, 8, data.Length - 8)));
+					Image image = Image.FromStream(new MemoryStream(data, 8, data.Length - 8));
+					if(OnDrawImage != null) OnDrawImage(this, GetInt(data, 0), GetInt(data, 4), image);
+					image.Dispose();
 					break;
 				case 13:
 					if(OnMoveImage != null) OnMoveImage(this, GetInt(data, 0), GetInt(data, 4), GetInt(data, 8), GetInt(data, 12), GetInt(data, 16), GetInt(data, 20));

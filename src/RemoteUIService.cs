@@ -44,7 +44,7 @@ namespace Intel.UPNP.RUI
 			Evented_CurrentConnectionsEvent = "" + CurrentConnectionsUpdateId;
 
 			this.surface = surface;
-			imageEncoding = imageEncoding;
+			imageEncoding = DisplayEncoding;
 			framebuffer = new Bitmap(surface.ClientRectangle.Width, surface.ClientRectangle.Height, PixelFormat.Format32bppPArgb);
 			framebuffer.SetResolution(96, 96);
 			DisplayWidth = surface.ClientRectangle.Width;
@@ -76,36 +76,39 @@ namespace Intel.UPNP.RUI
 		public void Dispose()
 		{
 			RemoteDevice.StopDevice();
-			foreach(RemoteConnectionInfo InConnectionInfo in CurrentConnectionsArrayList)
+			lock(lockObject)
 			{
-				if(InConnectionInfo.protocol != null)
+				foreach(RemoteConnectionInfo InConnectionInfo in CurrentConnectionsArrayList)
 				{
-					lock(InConnectionInfo.protocol)
+					if(InConnectionInfo.protocol != null)
 					{
-						InConnectionInfo.protocol.OnFailedConnection -= new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
-						InConnectionInfo.protocol.OnConnected -= new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
-						InConnectionInfo.protocol.OnDisconnected -= new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
-						InConnectionInfo.protocol.OnSendReady -= new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
-						InConnectionInfo.protocol.OnRepaint -= new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
-						InConnectionInfo.protocol.OnExit -= new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
-						InConnectionInfo.protocol.OnDrawFillBox -= new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
-						InConnectionInfo.protocol.OnDrawImage -= new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
-						InConnectionInfo.protocol.OnMoveImage -= new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
-						InConnectionInfo.protocol.OnAllocateSurface -= new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
-						InConnectionInfo.protocol.OnCustomCommand -= new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
-						InConnectionInfo.protocol.OnMediaPlay -= new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
-						InConnectionInfo.protocol.OnMediaPlayRate -= new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
-						InConnectionInfo.protocol.OnMediaVolume -= new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
-						InConnectionInfo.protocol.OnMediaSeek -= new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
-						InConnectionInfo.protocol.OnMediaPosition -= new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
-						InConnectionInfo.protocol.OnMediaAddToQueue -= new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
+						lock(InConnectionInfo.protocol)
+						{
+							InConnectionInfo.protocol.OnFailedConnection -= new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
+							InConnectionInfo.protocol.OnConnected -= new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
+							InConnectionInfo.protocol.OnDisconnected -= new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
+							InConnectionInfo.protocol.OnSendReady -= new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
+							InConnectionInfo.protocol.OnRepaint -= new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
+							InConnectionInfo.protocol.OnExit -= new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
+							InConnectionInfo.protocol.OnDrawFillBox -= new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
+							InConnectionInfo.protocol.OnDrawImage -= new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
+							InConnectionInfo.protocol.OnMoveImage -= new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
+							InConnectionInfo.protocol.OnAllocateSurface -= new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
+							InConnectionInfo.protocol.OnCustomCommand -= new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
+							InConnectionInfo.protocol.OnMediaPlay -= new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
+							InConnectionInfo.protocol.OnMediaPlayRate -= new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
+							InConnectionInfo.protocol.OnMediaVolume -= new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
+							InConnectionInfo.protocol.OnMediaSeek -= new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
+							InConnectionInfo.protocol.OnMediaPosition -= new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
+							InConnectionInfo.protocol.OnMediaAddToQueue -= new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
 
-						InConnectionInfo.protocol.Disconnect();
-						InConnectionInfo.protocol.Dispose();
+							InConnectionInfo.protocol.Disconnect();
+							InConnectionInfo.protocol.Dispose();
+						}
 					}
 				}
+				CurrentConnectionsArrayList.Clear();
 			}
-			CurrentConnectionsArrayList.Clear();
 			surface.Paint -= new System.Windows.Forms.PaintEventHandler(SurfacePaintSink);
 			if(RemoteDevice.Root) RemoteDevice.StopDevice();
 			RemoteDevice.Dispose();

@@ -121,7 +121,7 @@ namespace Intel.UPNP.RUI
 		{
 			get
 			{
-				string[] r = {"ASCII"};
+				string[] r = {"ASCII", "UNICODE", "ISO10646", "ISO8859"};
 				return r;
 			}
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
+using System.Security;
 using Intel.UPNP;
 using Intel.UPNP.Services;
 using System.Windows.Forms;
@@ -96,18 +97,21 @@ namespace Intel.UPNP.RUI
 						if(InfoObject.Name == null || InfoObject.Identifier == null || InfoObject.URI == null || InfoObject.Protocol == null)
 							throw(new UPnPCustomException(900, "Incomplete or invalid UI description"));
 
-						ArrayList removeCollection = new ArrayList();
-						foreach(RemoteChannelInfo infoObject in ChannelList)
+						lock(lockObject)
 						{
-							if(infoObject.URI == InfoObject.URI)
+							ArrayList removeCollection = new ArrayList();
+							foreach(RemoteChannelInfo infoObject in ChannelList)
 							{
-								removeCollection.Add(infoObject);
+								if(infoObject.URI == InfoObject.URI)
+								{
+									removeCollection.Add(infoObject);
+								}
 							}
-						}
-						foreach(RemoteChannelInfo infoObject in removeCollection)
-							ChannelList.Remove(infoObject);
+							foreach(RemoteChannelInfo infoObject in removeCollection)
+								ChannelList.Remove(infoObject);
 
-						ChannelList.Add(InfoObject);
+							ChannelList.Add(InfoObject);
+						}
 						UIAdded = true;
 					}
 				r.Read();
@@ -116,8 +120,12 @@ namespace Intel.UPNP.RUI
 			}
 			if(UIAdded)
 			{
-				Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId++;
-				if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+				lock(lockObject)
+				{
+					ChannelListUpdateId++;
+					if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+					Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId;
+				}
 				if(OnChannelsChanged != null) OnChannelsChanged(this, null);
 			}
 		}
@@ -253,6 +261,7 @@ namespace Intel.UPNP.RUI
 					}
 				}
 
+				if(L.Count == 0) {throw(new UPnPCustomException(900, "No URI to connect"));}
 				if(activeConnection != ((RemoteConnectionInfo)L[0]).protocol)
 				{
 					if(activeConnection != null)
@@ -322,8 +331,10 @@ namespace Intel.UPNP.RUI
 						activeConnection = null;
 						Graphics g = surface.CreateGraphics();
 						g.Clear(Color.Black);
+						g.Dispose();
 						Graphics g2 = Graphics.FromImage(framebuffer);
 						g2.Clear(Color.Black);
+						g2.Dispose();
 					}
 
 					foreach(RemoteConnectionInfo URL in Delete)
@@ -380,21 +391,27 @@ namespace Intel.UPNP.RUI
 		{
 			lock(framebuffer)
 			{
+				Font font = new Font(FontFamily.GenericSansSerif, 12);
 				foreach(Graphics g in new Graphics[]{surface.CreateGraphics(), Graphics.FromImage(framebuffer)})
 				{
 					g.FillRectangle(Brushes.Black, 0, 0, DisplayWidth, 24);
-					g.DrawString(Message, new Font(FontFamily.GenericSansSerif, 12), Brushes.White, 4, 4);
+					g.DrawString(Message, font, Brushes.White, 4, 4);
+					g.Dispose();
 				}
+				font.Dispose();
 			}
 		}
 
 		public void GetCurrentConnections(out string CurrentConnectionsList)
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.AppendFormat("{0}", CurrentConnectionsUpdateId);
-			foreach(RemoteConnectionInfo I in CurrentConnectionsArrayList)
+			lock(lockObject)
 			{
-				sb.AppendFormat(",\r\n{0}",I.URI);
+				sb.AppendFormat("{0}", CurrentConnectionsUpdateId);
+				foreach(RemoteConnectionInfo I in CurrentConnectionsArrayList)
+				{
+					sb.AppendFormat(",\r\n{0}",I.URI);
+				}
 			}
 			CurrentConnectionsList = sb.ToString();
 		}
@@ -417,13 +434,13 @@ namespace Intel.UPNP.RUI
 
 			sb.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
 			sb.Append("<uilist xmlns=\"urn:schemas-upnp-org:remoteui:uilist-1-0\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:schemas-upnp-org:remoteui:uilist-1-0 A_ARG_TYPE_CompatibleUIs.xsd\">");
-			foreach(RemoteChannelInfo I in ChannelList)
+			foreach(RemoteChannelInfo I in GetChannelList())
 			{
-				sb.AppendFormat("<ui><uiID>{0}</uiID><name>{1}</name>", I.Identifier, I.Name);
-				if(I.Description != null) sb.AppendFormat("<description>{0}</description>",I.Description);
-				sb.AppendFormat("<res ShortName=\"{0}\"><uri>{1}</uri>", I.Protocol, I.URI);
-				if(I.ProtocolInfo != null) sb.AppendFormat("<protocolInfo>{0}</protocolInfo>", I.ProtocolInfo);
-				sb.Append("</res></ui>");
+				sb.AppendFormat("<ui><uiID>{0}</uiID><name>{1}</name>", SecurityElement.Escape(I.Identifier), SecurityElement.Escape(I.Name));
+				if(I.Description != null) sb.AppendFormat("<description>{0}</description>",SecurityElement.Escape(I.Description));
+				sb.AppendFormat("<protocol shortName=\"{0}\"><uri>{1}</uri>", SecurityElement.Escape(I.Protocol), SecurityElement.Escape(I.URI));
+				if(I.ProtocolInfo != null) sb.AppendFormat("<protocolInfo>{0}</protocolInfo>", SecurityElement.Escape(I.ProtocolInfo));
+				sb.Append("</protocol></ui>");
 			}
 			sb.Append("</uilist>");
 			CompatibleUIList = sb.ToString();
@@ -439,22 +456,29 @@ namespace Intel.UPNP.RUI
 			string[] URINames = RemoveUIList.Split(',');
 			ArrayList toDelete = new ArrayList();
 			bool UIRemoved = false;
-			foreach(string URINameString in URINames)
+			lock(lockObject)
 			{
-				foreach(RemoteChannelInfo URINameObj in ChannelList)
-					if(URINameObj.URI.Equals(URINameString))
-						toDelete.Add(URINameObj);
-
-				foreach(RemoteChannelInfo infoMatched in toDelete)
+				foreach(string URINameString in URINames)
 				{
-					ChannelList.Remove(infoMatched);
-					UIRemoved = true;
+					foreach(RemoteChannelInfo URINameObj in ChannelList)
+						if(URINameObj.URI.Equals(URINameString))
+							toDelete.Add(URINameObj);
+
+					foreach(RemoteChannelInfo infoMatched in toDelete)
+					{
+						ChannelList.Remove(infoMatched);
+						UIRemoved = true;
+					}
 				}
 			}
 			if(UIRemoved)
 			{
-				Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId++;
-				if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+				lock(lockObject)
+				{
+					ChannelListUpdateId++;
+					if(ChannelListUpdateId < 0) ChannelListUpdateId = 1;
+					Evented_CompatibleUIsUpdateIDEvent = ChannelListUpdateId;
+				}
 				if(OnChannelsChanged != null) OnChannelsChanged(this, null);
 			}
 		}

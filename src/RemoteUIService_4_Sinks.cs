@@ -61,12 +61,16 @@ namespace Intel.UPNP.RUI
 			if(sender != activeConnection) return;
 			lock(framebuffer)
 			{
+				SolidBrush brush = new SolidBrush(C);
 				Graphics g = surface.CreateGraphics();
 				g.PageUnit = GraphicsUnit.Pixel;
-				g.FillRectangle(new SolidBrush(C), X1, Y1, X2, Y2);
+				g.FillRectangle(brush, X1, Y1, X2, Y2);
+				g.Dispose();
 				Graphics g_framebuffer = Graphics.FromImage(framebuffer);
 				g_framebuffer.PageUnit = GraphicsUnit.Pixel;
-				g_framebuffer.FillRectangle(new SolidBrush(C), X1, Y1, X2, Y2);
+				g_framebuffer.FillRectangle(brush, X1, Y1, X2, Y2);
+				g_framebuffer.Dispose();
+				brush.Dispose();
 			}
 		}
 
@@ -89,7 +93,10 @@ namespace Intel.UPNP.RUI
 					g.DrawLine(P, X, Y, X + image.Width-1, Y + image.Height-1);
 					g_framebuffer.DrawRectangle(P, X, Y, image.Width-1, image.Height-1);
 					g_framebuffer.DrawLine(P, X, Y, X + image.Width-1, Y + image.Height-1);
+					P.Dispose();
 				}
+				g.Dispose();
+				g_framebuffer.Dispose();
 			}
 		}
 
@@ -117,6 +124,10 @@ namespace Intel.UPNP.RUI
 				Graphics g = surface.CreateGraphics();
 				g.PageUnit = GraphicsUnit.Pixel;
 				g.DrawImage(intermediate, dest, source, GraphicsUnit.Pixel);
+				g.Dispose();
+				g_framebuffer.Dispose();
+				g_intermediate.Dispose();
+				intermediate.Dispose();
 			}
 		}
 

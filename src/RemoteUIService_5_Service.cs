@@ -146,7 +146,7 @@ namespace Intel.UPNP.RUI
 				CurrentConnections.AddAssociation("Disconnect", "CurrentConnectionsList");
 				CurrentConnections.AddAssociation("GetCurrentConnections", "CurrentConnectionList");
 				UPnPStateVariable A_ARG_TYPE_InputDataType = new UPnPModeratedStateVariable("A_ARG_TYPE_InputDataType", typeof(string), false);
-				A_ARG_TYPE_InputDataType.AllowedStringValues = new String[]{"NMPRv2"};
+				A_ARG_TYPE_InputDataType.AllowedStringValues = Values_A_ARG_TYPE_InputDataType;
 				A_ARG_TYPE_InputDataType.AddAssociation("ProcessInput", "InputDataType");
 				UPnPStateVariable CurrentConnectionsEvent = new UPnPModeratedStateVariable("CurrentConnectionsEvent", typeof(string), true);
 				UPnPStateVariable A_ARG_TYPE_Int = new UPnPModeratedStateVariable("A_ARG_TYPE_Int", typeof(int), false);

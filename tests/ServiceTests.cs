@@ -5,7 +5,7 @@ namespace RemoteUIClient.Tests
 {
 	public class ServiceTests
 	{
-		private const string UIList = "<uilist><ui><uiID>1</uiID><name>First</name><description>One</description><protocol shortName=\"XRT2\"><uri>XRT2://127.0.0.1:7001/ui</uri><protocolInfo>version=2.1</protocolInfo></protocol></ui>"
+		private const string UIList = "<uilist><ui><uiID>1</uiID><name>First &amp; best</name><description>One</description><protocol shortName=\"XRT2\"><uri>XRT2://127.0.0.1:7001/ui</uri><protocolInfo>version=2.1</protocolInfo></protocol></ui>"
 			+ "<ui><uiID>2</uiID><name>Second</name><protocol shortName=\"XRT2\"><uri>XRT2://127.0.0.1:7002/ui</uri></protocol></ui></uilist>";
 
 		[Fact]
@@ -18,6 +18,7 @@ namespace RemoteUIClient.Tests
 				Assert.Contains("<friendlyName>Remote UI Client</friendlyName>", description);
 				Assert.Contains("<controlURL>/service0/control</controlURL>", description);
 				Assert.Contains("<name>CurrentConnectionsList</name><direction>out</direction><relatedStateVariable>CurrentConnections</relatedStateVariable>", client.Get("service0/scpd.xml"));
+				Assert.Contains("<allowedValueList><allowedValue>ASCII</allowedValue><allowedValue>UNICODE</allowedValue><allowedValue>ISO10646</allowedValue><allowedValue>ISO8859</allowedValue></allowedValueList>", client.Get("service0/scpd.xml"));
 			}
 		}
 
@@ -28,8 +29,9 @@ namespace RemoteUIClient.Tests
 			{
 				Assert.Equal("1600", Client.Value(client.Call("AddUIListing", "InputUIList", UIList), "TimeToLive"));
 				string listing = Client.Value(client.Call("GetUIListing"), "CompatibleUIList");
-				Assert.Contains("<ui><uiID>1</uiID><name>First</name><description>One</description><res ShortName=\"XRT2\"><uri>XRT2://127.0.0.1:7001/ui</uri><protocolInfo>version=2.1</protocolInfo></res></ui>", listing);
+				Assert.Contains("<ui><uiID>1</uiID><name>First &amp; best</name><description>One</description><protocol shortName=\"XRT2\"><uri>XRT2://127.0.0.1:7001/ui</uri><protocolInfo>version=2.1</protocolInfo></protocol></ui>", listing);
 				Assert.Contains("<uri>XRT2://127.0.0.1:7002/ui</uri>", listing);
+				Assert.Equal("1600", Client.Value(client.Call("AddUIListing", "InputUIList", listing), "TimeToLive"));
 			}
 		}
 
