@@ -24,7 +24,7 @@ namespace Intel.UPNP.RUI
 		public delegate void SendReadyHandler(RemoteUIClientProtocol sender);
 		public delegate void RepaintHandler(RemoteUIClientProtocol sender);
 		public delegate void ExitHandler(RemoteUIClientProtocol sender);
-		public delegate void DrawFillBoxHandler(RemoteUIClientProtocol sender, int X1, int Y1, int X2, int Y2, Color C);
+		public delegate void DrawFillBoxHandler(RemoteUIClientProtocol sender, int X, int Y, int W, int H, Color C);
 		public delegate void DrawImageHandler(RemoteUIClientProtocol sender, int X, int Y, Image image);
 		public delegate void MoveImageHandler(RemoteUIClientProtocol sender, int X1, int Y1, int X2, int Y2, int W, int H);
 		public delegate void AllocateSurfaceHandler(RemoteUIClientProtocol sender, int instanceid, int X, int Y, int W, int H);

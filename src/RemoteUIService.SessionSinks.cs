@@ -56,7 +56,7 @@ namespace Intel.UPNP.RUI
 			Disconnect(arguments, out currentconnections);
 		}
 
-		private void ProtocolDrawFillBoxSink(RemoteUIClientProtocol sender, int X1, int Y1, int X2, int Y2, Color C)
+		private void ProtocolDrawFillBoxSink(RemoteUIClientProtocol sender, int X, int Y, int W, int H, Color C)
 		{
 			if(sender != activeConnection) return;
 			lock(framebuffer)
@@ -64,11 +64,11 @@ namespace Intel.UPNP.RUI
 				SolidBrush brush = new SolidBrush(C);
 				Graphics g = surface.CreateGraphics();
 				g.PageUnit = GraphicsUnit.Pixel;
-				g.FillRectangle(brush, X1, Y1, X2, Y2);
+				g.FillRectangle(brush, X, Y, W, H);
 				g.Dispose();
 				Graphics g_framebuffer = Graphics.FromImage(framebuffer);
 				g_framebuffer.PageUnit = GraphicsUnit.Pixel;
-				g_framebuffer.FillRectangle(brush, X1, Y1, X2, Y2);
+				g_framebuffer.FillRectangle(brush, X, Y, W, H);
 				g_framebuffer.Dispose();
 				brush.Dispose();
 			}
