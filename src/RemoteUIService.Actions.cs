@@ -100,15 +100,15 @@ namespace Intel.UPNP.RUI
 						lock(lockObject)
 						{
 							ArrayList removeCollection = new ArrayList();
-							foreach(RemoteChannelInfo infoObject in ChannelList)
+							foreach(RemoteChannelInfo listed in ChannelList)
 							{
-								if(infoObject.URI == InfoObject.URI)
+								if(listed.URI == InfoObject.URI)
 								{
-									removeCollection.Add(infoObject);
+									removeCollection.Add(listed);
 								}
 							}
-							foreach(RemoteChannelInfo infoObject in removeCollection)
-								ChannelList.Remove(infoObject);
+							foreach(RemoteChannelInfo listed in removeCollection)
+								ChannelList.Remove(listed);
 
 							ChannelList.Add(InfoObject);
 						}
@@ -184,11 +184,11 @@ namespace Intel.UPNP.RUI
 				for(int i=1;i< A.Length;++i)
 				{
 					bool found = false;
-					foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+					foreach(RemoteConnectionInfo connection in CurrentConnectionsArrayList)
 					{
-						if(URL.URI == A[i])
+						if(connection.URI == A[i])
 						{
-							L.Add(URL);
+							L.Add(connection);
 							found=true;
 						}
 					}
@@ -206,18 +206,18 @@ namespace Intel.UPNP.RUI
 					}
 				}
 
-				foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+				foreach(RemoteConnectionInfo connection in CurrentConnectionsArrayList)
 				{
 					bool found = false;
-					foreach(RemoteConnectionInfo iURL in L)
+					foreach(RemoteConnectionInfo listed in L)
 					{
-						if(iURL.URI == URL.URI)
+						if(listed.URI == connection.URI)
 						{
 							found = true;
 							break;
 						}
 					}
-					if(!found) L.Add(URL);
+					if(!found) L.Add(connection);
 				}
 				
 				// We should try to connect to T.URI
@@ -305,14 +305,14 @@ namespace Intel.UPNP.RUI
 					if(ID != 0 && ID != CurrentConnectionsUpdateId) {throw(new UPnPCustomException(900, "CurrentConnectionsUpdateId does not match"));}
 					ArrayList Delete = new ArrayList();
 					ArrayList Keep = new ArrayList();
-					foreach(RemoteConnectionInfo URL in CurrentConnectionsArrayList)
+					foreach(RemoteConnectionInfo connection in CurrentConnectionsArrayList)
 					{
 						bool found = false;
-						for(int i=1; i<A.Length ; ++i) if(URL.URI == A[i]) found=true;
+						for(int i=1; i<A.Length ; ++i) if(connection.URI == A[i]) found=true;
 						if(!found)
-							Keep.Add(URL);
+							Keep.Add(connection);
 						else
-							Delete.Add(URL);
+							Delete.Add(connection);
 					}
 
 					if(Delete.Count == 0) {throw(new UPnPCustomException(900, "No connections to disconnect"));}
@@ -337,32 +337,32 @@ namespace Intel.UPNP.RUI
 						g2.Dispose();
 					}
 
-					foreach(RemoteConnectionInfo URL in Delete)
+					foreach(RemoteConnectionInfo connection in Delete)
 					{
-						if(URL.protocol != null)
+						if(connection.protocol != null)
 						{
-							lock(URL.protocol)
+							lock(connection.protocol)
 							{
-								URL.protocol.OnFailedConnection -= new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
-								URL.protocol.OnConnected -= new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
-								URL.protocol.OnDisconnected -= new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
-								URL.protocol.OnSendReady -= new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
-								URL.protocol.OnRepaint -= new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
-								URL.protocol.OnExit -= new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
-								URL.protocol.OnDrawFillBox -= new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
-								URL.protocol.OnDrawImage -= new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
-								URL.protocol.OnMoveImage -= new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
-								URL.protocol.OnAllocateSurface -= new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
-								URL.protocol.OnCustomCommand -= new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
-								URL.protocol.OnMediaPlay -= new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
-								URL.protocol.OnMediaPlayRate -= new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
-								URL.protocol.OnMediaVolume -= new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
-								URL.protocol.OnMediaSeek -= new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
-								URL.protocol.OnMediaPosition -= new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
-								URL.protocol.OnMediaAddToQueue -= new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
+								connection.protocol.OnFailedConnection -= new RemoteUIClientProtocol.FailedConnectionHandler(ProtocolFailedConnectionSink);
+								connection.protocol.OnConnected -= new RemoteUIClientProtocol.ConnectedHandler(ProtocolConnectedSink);
+								connection.protocol.OnDisconnected -= new RemoteUIClientProtocol.DisconnectedHandler(ProtocolDisconnectedSink);
+								connection.protocol.OnSendReady -= new RemoteUIClientProtocol.SendReadyHandler(ProtocolSendReadySink);
+								connection.protocol.OnRepaint -= new RemoteUIClientProtocol.RepaintHandler(ProtocolRepaintSink);
+								connection.protocol.OnExit -= new RemoteUIClientProtocol.ExitHandler(ProtocolExitSink);
+								connection.protocol.OnDrawFillBox -= new RemoteUIClientProtocol.DrawFillBoxHandler(ProtocolDrawFillBoxSink);
+								connection.protocol.OnDrawImage -= new RemoteUIClientProtocol.DrawImageHandler(ProtocolDrawImageSink);
+								connection.protocol.OnMoveImage -= new RemoteUIClientProtocol.MoveImageHandler(ProtocolMoveImageSink);
+								connection.protocol.OnAllocateSurface -= new RemoteUIClientProtocol.AllocateSurfaceHandler(ProtocolAllocateSurfaceSink);
+								connection.protocol.OnCustomCommand -= new RemoteUIClientProtocol.CustomCommandHandler(CustomCommandSink);
+								connection.protocol.OnMediaPlay -= new RemoteUIClientProtocol.MediaPlayHandler(MediaPlaySink);
+								connection.protocol.OnMediaPlayRate -= new RemoteUIClientProtocol.MediaPlayRateHandler(MediaPlayRateSink);
+								connection.protocol.OnMediaVolume -= new RemoteUIClientProtocol.MediaVolumeHandler(MediaVolumeSink);
+								connection.protocol.OnMediaSeek -= new RemoteUIClientProtocol.MediaSeekHandler(MediaSeekSink);
+								connection.protocol.OnMediaPosition -= new RemoteUIClientProtocol.MediaPositionHandler(MediaPositionSink);
+								connection.protocol.OnMediaAddToQueue -= new RemoteUIClientProtocol.MediaAddToQueueHandler(MediaAddToQueueSink);
 
-								URL.protocol.Disconnect();
-								URL.protocol.Dispose();
+								connection.protocol.Disconnect();
+								connection.protocol.Dispose();
 							}
 						}
 					}
