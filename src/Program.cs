@@ -39,7 +39,7 @@ namespace Intel.UPNP.RUI
 		}
 		private void KeyPressSink(object sender, KeyPressEventArgs e)
 		{
-			service.SendKeyPress((int)e.KeyChar);
+			service.SendKeyPress(e.KeyChar);
 		}
 		private void KeyUpSink(object sender, KeyEventArgs e)
 		{

@@ -60,7 +60,7 @@ namespace Intel.UPNP.RUI
 			RemoteDevice.Manufacturer = "Intel Corporation";
 			RemoteDevice.ManufacturerURL = "http://www.intel.example";
 			RemoteDevice.ModelName = "RUI Client for UPnP Technology";
-			RemoteDevice.ModelDescription = "Intel Remote UI client and AV renderer for UPnP Technologies (" + System.Windows.Forms.Application.ProductVersion.ToString() + ")";
+			RemoteDevice.ModelDescription = "Intel Remote UI client and AV renderer for UPnP Technologies (" + System.Windows.Forms.Application.ProductVersion + ")";
 			RemoteDevice.ModelURL = new System.Uri("http://www.intel.example/technology/upnp");
 			RemoteDevice.ModelNumber = "RUI-AV-1";
 			RemoteDevice.HasPresentation = false;
